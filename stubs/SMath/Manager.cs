@@ -23,11 +23,21 @@ namespace SMath.Manager
             ArgsCount = argsCount;
         }
 
+        /// <summary>
+        /// A value handed back to the host as a result.
+        /// </summary>
+        public Term(TNumber value) : this(null, TermType.Operand)
+        {
+            Value = value;
+        }
+
         public string Text { get; }
 
         public TermType Type { get; }
 
         public int ArgsCount { get; }
+
+        public TNumber Value { get; }
 
         /// <summary>
         /// Terms are equal when their text, type and argument count are.
@@ -57,16 +67,19 @@ namespace SMath.Manager
     }
 
     /// <summary>
-    /// An expression of the worksheet.
+    /// An expression of the worksheet: a term and, for a function call, the entries of its arguments.
     /// </summary>
     public class Entry
     {
         readonly Term _term;
 
-        public Entry(Term term)
+        public Entry(Term term, params Entry[] items)
         {
             _term = term;
+            Items = items;
         }
+
+        public Entry[] Items { get; }
 
         public Term ToTerm() => _term;
     }
