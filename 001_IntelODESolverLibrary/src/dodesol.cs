@@ -55,27 +55,27 @@ namespace IntelODESolverLibrary
             var n = y0.GetLength(0);
             var y = Enumerable.Range(0, n).Select(j => y0[j, 0]).ToArray();
             var table = new double[steps + 1, n + 1];
+            IntelODE.RightHandSide rhs = (t, v, f) =>
+            {
+                var column = new double[n, 1];
+                for (var j = 0; j < n; j++)
+                {
+                    column[j, 0] = v[j];
+                }
+                var d = derivatives(new[] { new TNumber(t), new TNumber(column) }).Matrix;
+                for (var j = 0; j < n; j++)
+                {
+                    f[j] = d[j, 0];
+                }
+            };
 
             for (var i = 0; i <= steps; i++)
             {
-                var t = t1 + i * (t2 - t1) / steps;
+                table[i, 0] = t1 + i * (t2 - t1) / steps;
                 if (i > 0)
                 {
-                    IntelODE.Solver.dodesol(t1 + (i - 1) * (t2 - t1) / steps, t, y, (s, v, f) =>
-                    {
-                        var column = new double[n, 1];
-                        for (var j = 0; j < n; j++)
-                        {
-                            column[j, 0] = v[j];
-                        }
-                        var d = derivatives(new[] { new TNumber(s), new TNumber(column) }).Matrix;
-                        for (var j = 0; j < n; j++)
-                        {
-                            f[j] = d[j, 0];
-                        }
-                    });
+                    IntelODE.Solver.dodesol(table[i - 1, 0], table[i, 0], y, rhs);
                 }
-                table[i, 0] = t;
                 for (var j = 0; j < n; j++)
                 {
                     table[i, j + 1] = y[j];
