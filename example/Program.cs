@@ -19,6 +19,8 @@ if (args.Length != 5)
 double Number(string text) => double.Parse(text, CultureInfo.InvariantCulture);
 string Row(double[,] table, int i) => string.Join(" ", Enumerable.Range(0, table.GetLength(1)).Select(j => table[i, j].ToString("F6", CultureInfo.InvariantCulture).PadLeft(10)));
 string LastRow(double[,] table) => Row(table, table.GetLength(0) - 1);
+void PrintRegistry(string name, TermInfo[] handled, Term[] result) =>
+    Console.WriteLine($"Registry {name}: {string.Join(", ", handled.Select(t => $"{t.Text}({t.ArgsCount})"))}; last row:\n  {LastRow(result[0].Value.Matrix)}");
 
 var worksheet = new Store
 {
@@ -62,10 +64,10 @@ var terms = names.Select(name => new[] { new Term(name) }).ToArray();
 Term[] expression = null;
 iode::IntelODESolverLibrary.Plugin.Initialize();
 iode::IntelODESolverLibrary.Plugin.ExpressionEvaluation(call.ToTerm(), terms, ref worksheet, ref expression);
-Console.WriteLine($"Registry Plugin: {string.Join(", ", iode::IntelODESolverLibrary.Plugin.TermsHandled.Select(t => $"{t.Text}({t.ArgsCount})"))}; last row:\n  {LastRow(expression[0].Value.Matrix)}");
+PrintRegistry("Plugin", iode::IntelODESolverLibrary.Plugin.TermsHandled, expression);
 iode::IntelODESolverLibrary.Manager.Initialize();
 iode::IntelODESolverLibrary.Manager.ExpressionEvaluation(call.ToTerm(), terms, ref worksheet, ref expression);
-Console.WriteLine($"Registry Manager: {string.Join(", ", iode::IntelODESolverLibrary.Manager.TermsHandled.Select(t => $"{t.Text}({t.ArgsCount})"))}; last row:\n  {LastRow(expression[0].Value.Matrix)}");
+PrintRegistry("Manager", iode::IntelODESolverLibrary.Manager.TermsHandled, expression);
 
 plugin.Dispose();
 Console.WriteLine("Log removed: " + !File.Exists(log));
