@@ -22,13 +22,10 @@ namespace IntelODESolverLibrary
             Type type;
             int index, i;
             object[] args;
-            int[] functionPairsAll;
-            FieldInfo fiPairs;
+            int[] argumentCounts;
+            FieldInfo argumentsField;
             Type[] allTypes;
-            List<TermInfo> infos = null;
-            allTypes = null;
-            type = null;
-            fiPairs = null;
+            List<TermInfo> infos;
 
             functions = new List<IFunction>();
             TermsHandled = new TermInfo[0];
@@ -46,20 +43,20 @@ namespace IntelODESolverLibrary
                 // Only classes with a public static int[] field named Arguments are registered;
                 // each value in it creates one instance, so a class listing 2, 3 yields two
                 // functions.
-                fiPairs = type.GetField("Arguments", BindingFlags.Static | BindingFlags.Public | BindingFlags.GetField);
+                argumentsField = type.GetField("Arguments", BindingFlags.Static | BindingFlags.Public | BindingFlags.GetField);
                 
 
-                if (fiPairs == null)
+                if (argumentsField == null)
                 {
                     continue;
                 }
 
                 // A null Arguments value throws here and stops registration of every later type.
-                functionPairsAll = (int[])fiPairs.GetValue(null);
-                for (index = 0; index < functionPairsAll.Length; index++)
+                argumentCounts = (int[])argumentsField.GetValue(null);
+                for (index = 0; index < argumentCounts.Length; index++)
                 {
                     args = new object[1];
-                    args[0] = functionPairsAll[index];
+                    args[0] = argumentCounts[index];
 
                     // Requires a public constructor taking a single int; without one
                     // CreateInstance throws.
@@ -74,20 +71,17 @@ namespace IntelODESolverLibrary
             TermsHandled = infos.ToArray();
         }
 
-        public static Boolean ExpressionEvaluation(Term f, Term[][] arguments, ref Store store, ref Term[] units)
+        public static Boolean ExpressionEvaluation(Term f, Term[][] arguments, ref Store store, ref Term[] result)
         {
             if (f.Type == TermType.Function)
             {
-                IFunction intF = null;
-
                 foreach (IFunction function in functions)
                 {
-                    intF = function;
                     // Order matters: the first matching function wins, so duplicate Info values
                     // shadow later ones.
-                    if (intF.Info.Equals(f))
+                    if (function.Info.Equals(f))
                     {
-                        return intF.ExpressionEvaluation(f, arguments, ref store, ref units);
+                        return function.ExpressionEvaluation(f, arguments, ref store, ref result);
                     }
                 }
             }
@@ -100,14 +94,11 @@ namespace IntelODESolverLibrary
         {
             if (f.Type == TermType.Function)
             {
-                IFunction intF = null;
-
                 foreach (IFunction function in functions)
                 {
-                    intF = function;
-                    if (intF.Info.Equals(f))
+                    if (function.Info.Equals(f))
                     {
-                        return intF.NumericEvaluation(f, arguments, ref result);
+                        return function.NumericEvaluation(f, arguments, ref result);
                     }
                 }
             }
