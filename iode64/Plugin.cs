@@ -58,7 +58,7 @@ namespace IntelODESolverLibrary
 
 
         [return: MarshalAs(UnmanagedType.U1)]
-        public static bool ExpressionEvaluation(Term Expression, Term[][] Arguments, ref Store Args, ref Term[] Result)
+        public static bool ExpressionEvaluation(Term Expression, Term[][] Arguments, ref Store Context, ref Term[] Result)
         {
 
 
@@ -70,7 +70,7 @@ namespace IntelODESolverLibrary
                 {
                     if (function.Info.Equals(Expression))
                     {
-                        return function.ExpressionEvaluation(Expression, Arguments, ref Args, ref Result);
+                        return function.ExpressionEvaluation(Expression, Arguments, ref Context, ref Result);
                     }
                 }
             }
