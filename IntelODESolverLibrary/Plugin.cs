@@ -100,7 +100,7 @@ namespace IntelODESolverLibrary
             // Build and Revision are read as days since 1 Jan 2000 and half-seconds since
             // midnight; for example Build 8000 and Revision 21600 give 27 Nov 2021 12:00:00.
             var date = new DateTime(2000,1,1).AddDays(version.Build).AddSeconds(2 * version.Revision);
-            var login = new[]
+            var startupInfo = new[]
             {
                 $"OS: {Environment.OSVersion}",
                 $".Net: {Environment.Version}",
@@ -109,7 +109,7 @@ namespace IntelODESolverLibrary
             };
             var method = "[Plugin.Initialize()]";
 
-            foreach (var text in login)
+            foreach (var text in startupInfo)
             {
                 LogInfo($"{method} {text}");
             }
@@ -144,9 +144,9 @@ namespace IntelODESolverLibrary
 
                     // Descriptions are logged in English whatever the session language, to keep
                     // the log readable in a single language.
-                    foreach (var method_info in _functions.Select(f => f.GetTermInfo("ENG")).Select(x => new { x.Text, x.ArgsCount, x.Description }))
+                    foreach (var term in _functions.Select(f => f.GetTermInfo("ENG")).Select(x => new { x.Text, x.ArgsCount, x.Description }))
                     {
-                        LogInfo(method + " {0}({1}) - {2}", method_info.Text, method_info.ArgsCount, method_info.Description);
+                        LogInfo(method + " {0}({1}) - {2}", term.Text, term.ArgsCount, term.Description);
                     }
                 }
             }
