@@ -29,6 +29,7 @@ var worksheet = new Store
 };
 var names = new[] { "y", args[0], args[1], args[2], "D" };
 var call = new Entry(new Term("dodesol", TermType.Function, 5), names.Select(name => new Entry(new Term(name))).ToArray());
+var terms = names.Select(name => new[] { new Term(name) }).ToArray();
 
 var plugin = new Plugin();
 plugin.Initialize();
@@ -54,13 +55,12 @@ for (var i = 0; i < table.GetLength(0); i++)
 }
 
 TNumber number = null;
-plugin.NumericEvaluation(call.ToTerm(), names.Select(name => Computation.NumericCalculation(new[] { new Term(name) }, worksheet)).ToArray(), ref number);
+plugin.NumericEvaluation(call.ToTerm(), terms.Select(term => Computation.NumericCalculation(term, worksheet)).ToArray(), ref number);
 Console.WriteLine("Last row through NumericEvaluation:\n  " + LastRow(number.Matrix));
 
 var four = new Entry(new Term("dodesol", TermType.Function, 4), call.Items.Take(4).ToArray());
 Console.WriteLine("dodesol with four arguments: " + (plugin.TryEvaluateExpression(four, worksheet, out _) ? "handled" : "not handled"));
 
-var terms = names.Select(name => new[] { new Term(name) }).ToArray();
 Term[] expression = null;
 iode::IntelODESolverLibrary.Plugin.Initialize();
 iode::IntelODESolverLibrary.Plugin.ExpressionEvaluation(call.ToTerm(), terms, ref worksheet, ref expression);
